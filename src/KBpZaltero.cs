@@ -284,16 +284,15 @@ namespace KBpZalteroBD
             // values are null.
             Set_Appserver(g_valueA, g_valueB);
             // Replays the last input passed to ProgramLogin. A result of 1 is treated as a failed
-            // login and raised as a COMException carrying the server text. A ProgramLogin that
-            // itself hit a communication or timeout error returns 0, so the retry goes ahead on
-            // the new channel.
+            // login and raised as a COMException carrying the server text, as is a ProgramLogin
+            // that itself hit a communication or timeout error.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)  
                 throw new COMException(g_Txterror);            
         }
 
         /// <summary>
         /// Stores the endpoint values so that InicializaServer can rebuild the channel later. The
-        /// previous channel is replaced without being closed or aborted.
+        /// previous channel is aborted when the new one replaces it.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
@@ -302,6 +301,7 @@ namespace KBpZalteroBD
 
             ServiceWrapper<ServiceReference.IKBpZalteroWCF> wrapper;
             wrapper = new ServiceWrapper<ServiceReference.IKBpZalteroWCF>(valueA, valueB);
+            if (com != null) ((IClientChannel)com).Abort();
             com = wrapper.Channel;
         }
 
@@ -329,18 +329,17 @@ namespace KBpZalteroBD
             }
             catch (CommunicationException ex)
             {
-                // Communication and timeout failures do not throw. They return 0 with the message
-                // in p_txtError and the integer 0 as output, so the caller must inspect
-                // p_txtError.
+                // Communication and timeout failures do not throw. They return 1, the failed login
+                // result, with the message in p_txtError and the integer 0 as output.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -212,7 +212,7 @@ namespace Tests
             Assert.Equal("System.TimeoutException" + Inactividad, ex.Message);
             SesionCaida();
             String error;
-            Assert.Equal(0, servidor.ProgramLogin(new Object[] { "usuario" }, out salida, out error));
+            Assert.Equal(1, servidor.ProgramLogin(new Object[] { "usuario" }, out salida, out error));
             Assert.Equal(0, salida);
             Assert.NotEqual("", error);
         }
