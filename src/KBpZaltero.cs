@@ -10,7 +10,7 @@ namespace KBpZalteroBD
     [Guid("8E789FAE-980F-4CA8-835A-A9641FA425C6")]
     public interface IKBpZaltero
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
         Int32 ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         Int32 Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -45,8 +45,8 @@ namespace KBpZalteroBD
         private Object g_data_in;
         private Object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         #region IAppServer Members
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -282,7 +282,7 @@ namespace KBpZalteroBD
             // Rebuilds the channel from the last endpoint values stored by Set_Appserver, so it
             // only works after Set_Appserver has run at least once; with no earlier call both
             // values are null.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // Replays the last input passed to ProgramLogin. A result of 1 is treated as a failed
             // login and raised as a COMException carrying the server text, as is a ProgramLogin
             // that itself hit a communication or timeout error.
@@ -294,13 +294,13 @@ namespace KBpZalteroBD
         /// Stores the endpoint values so that InicializaServer can rebuild the channel later. The
         /// previous channel is aborted when the new one replaces it.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
             ServiceWrapper<ServiceReference.IKBpZalteroWCF> wrapper;
-            wrapper = new ServiceWrapper<ServiceReference.IKBpZalteroWCF>(valueA, valueB);
+            wrapper = new ServiceWrapper<ServiceReference.IKBpZalteroWCF>(pStServidor, pStPuerto);
             if (com != null) ((IClientChannel)com).Abort();
             com = wrapper.Channel;
         }
