@@ -96,9 +96,7 @@ namespace KBpZalteroBD
             // requires for Params.
             if (Params is DBNull) Params = "";
             object[] n_params;
-            // The DBNull test is always true once the first check has passed, because a DBNull is
-            // never an object[].
-            if (Params is object[] && !(Params is DBNull)) n_params = (object[])Params;
+            if (Params is object[]) n_params = (object[])Params;
             else
             {
                 n_params = new object[1];
