@@ -471,8 +471,7 @@ namespace KBpZalteroBD
             try
             {
                 object[] m_in_data = (object[])pDataIN;                
-                Int32 result = com.GenerarRMT(m_in_data);
-                return result;
+                return com.GenerarRMT(m_in_data);
             }
             catch (FaultException ex)
             {
